@@ -108,6 +108,7 @@ namespace BixEnvironmentViewer
 			// 
 			this.menuItem4.Index = 2;
 			this.menuItem4.Text = "Exit";
+			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
 			// 
 			// Chart2D
 			// 
@@ -380,6 +381,14 @@ namespace BixEnvironmentViewer
 		private void Chart2D_ModifyEnd(object sender, System.EventArgs e)
 		{
 		
+		}
+
+		//-----------
+		// 終了
+		//-----------
+		private void menuItem4_Click(object sender, System.EventArgs e)
+		{
+			this.Close();
 		}
 	}
 }

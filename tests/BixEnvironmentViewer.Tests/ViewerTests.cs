@@ -165,5 +165,12 @@ namespace BixEnvironmentViewer.Tests
 			}
 		}
 
+		[Fact]
+		public void ExitClosesTheWindow()
+		{
+			Form1 form = Open();
+			Field<MenuItem>(form, "menuItem4").PerformClick();
+			Assert.True(form.IsDisposed);
+		}
 	}
 }
