@@ -163,7 +163,7 @@ namespace BixEnvironmentViewer
 			doc.XmlResolver = null;
 			
 			//セル初期化
-			for( i=0 ; i <= 98 ; i++)
+			for( i=0 ; i <= 99 ; i++)
 			{
 				for( j=0 ; j <= 3 ; j++)
 				{
@@ -271,10 +271,7 @@ namespace BixEnvironmentViewer
 				//-----------------------------
 				string labelItem;
 				EnvironList.Items.Clear();
-				// The loop runs one past the last definition; that extra row was cleared to null
-				// above, so it fails the "DataItem" test, unless the file holds 100 definitions,
-				// where the index falls outside RecDif.
-				for( i=0 ; i <= DifLong ; i++)
+				for( i=0 ; i <= DifLong - 1 ; i++)
 				{
 					if (RecDif[i,0] == "DataItem")
 					{
@@ -349,22 +346,20 @@ namespace BixEnvironmentViewer
 
 				OldGraph = 1;
 
+				// Each day takes one point, OldGraph, and x carries the day position, 1-based.
 				for(uLoop = 1 ; uLoop <= daysIndex + 1 ; uLoop++)
 				{
+					Chart2D.ChartGroups[1].Data.set_x(1,OldGraph,uLoop);
 					if (RecItem[uLoop -1,DefValue] == null  )
 					{
-						// A day with no value gets a y of 1e308 at its own point index rather than
-						// at the running OldGraph index.
-						Chart2D.ChartGroups[1].Data.set_y(1,uLoop,1e308);
+						// A day with no value gets a y of 1e308, a hole in the line.
+						Chart2D.ChartGroups[1].Data.set_y(1,OldGraph,1e308);
 					}
 					else
 					{
-						// OldGraph advances only on days that have a value, so x carries the day
-						// position, 1-based, and the points stay packed.
-						Chart2D.ChartGroups[1].Data.set_x(1,OldGraph,uLoop);
 						Chart2D.ChartGroups[1].Data.set_y(1,OldGraph,Convert.ToDouble(RecItem[uLoop-1,DefValue]));
-						OldGraph++;
 					}
+					OldGraph++;
 				}
 				Chart2D.ChartArea.Axes[1].DataMin._Value = 0;
 

@@ -1,7 +1,7 @@
 // Stand-in for the ActiveX 2D chart control that Form1 draws through (AxOlectraChart2D.AxChart2D).
 // The real control and its COM wrapper cannot be had here. This plain Windows Forms control holds only
 // the members that Form1 calls, and paints what it holds: the header, the y axis title, the axes, and
-// each series as a line through its points. A y of 1e308 marks a hole, which is not drawn.
+// each series as a line through its points. A y of 1e308 marks a hole, which breaks the line.
 // Collections count from 1: Axes[1] is the x axis, Axes[2] the y axis, ChartGroups[1] the first group.
 using System;
 using System.Collections.Generic;
@@ -74,22 +74,25 @@ namespace AxOlectraChart2D
 			double xSpan = xMax > xMin ? xMax - xMin : 1, ySpan = yMax > yMin ? yMax - yMin : 1;
 			for (int s = 1; s <= data.NumSeries; s++)
 			{
+				// A hole ends one piece of the line; the next point starts another.
 				List<PointF> line = new List<PointF>();
-				for (int p = 1; p <= data.get_NumPoints(s); p++)
+				for (int p = 1; p <= data.get_NumPoints(s) + 1; p++)
 				{
-					if (data.get_y(s, p) != Hole)
+					if (p <= data.get_NumPoints(s) && data.get_y(s, p) != Hole)
 					{
 						line.Add(new PointF(plot.Left + (float)((data.get_x(s, p) - xMin) / xSpan * plot.Width),
 							plot.Bottom - (float)((data.get_y(s, p) - yMin) / ySpan * plot.Height)));
+						continue;
 					}
-				}
-				if (line.Count > 1)
-				{
-					g.DrawLines(Pens.Blue, line.ToArray());
-				}
-				else if (line.Count == 1)
-				{
-					g.FillEllipse(Brushes.Blue, line[0].X - 2, line[0].Y - 2, 4, 4);
+					if (line.Count > 1)
+					{
+						g.DrawLines(Pens.Blue, line.ToArray());
+					}
+					else if (line.Count == 1)
+					{
+						g.FillEllipse(Brushes.Blue, line[0].X - 2, line[0].Y - 2, 4, 4);
+					}
+					line.Clear();
 				}
 			}
 		}

@@ -145,20 +145,14 @@ namespace BixEnvironmentViewer.Tests
 				Assert.Equal("℃", chart.ChartArea.Axes[2].Title.Text);
 				Assert.Equal(0, chart.ChartArea.Axes[1].DataMin._Value);
 				Assert.Equal(5, chart.ChartArea.Axes[1].DataMax._Value);
-				Assert.Equal(5, data.get_NumPoints(1));
-				double[,] points = { { 1, 10 }, { 2, 11 }, { 3, 12.5 }, { 5, 14 } };
-				for (int p = 1; p <= 4; p++)
-				{
-					Assert.Equal(points[p - 1, 0], data.get_x(1, p));
-					Assert.Equal(points[p - 1, 1], data.get_y(1, p));
-				}
-				Assert.Equal(1e308, data.get_y(1, 5));
+				// One point a day, x the day + 1; day 3 has no value for item 1 and is a hole.
+				Assert.Equal(new double[] { 1, 2, 3, 4, 5 }, Enumerable.Range(1, data.get_NumPoints(1)).Select(p => data.get_x(1, p)));
+				Assert.Equal(new[] { 10, 11, 12.5, 1e308, 14 }, Enumerable.Range(1, data.get_NumPoints(1)).Select(p => data.get_y(1, p)));
 
 				// Another item replaces the points: 12 has values on days 0 and 4 alone.
 				Assert.Empty(Answer(() => list.SelectedIndex = 1));
 				Assert.Equal("%", chart.ChartArea.Axes[2].Title.Text);
-				Assert.Equal(new double[] { 1, 50, 5, 60, 1e308, 1e308, 1e308 },
-					new[] { data.get_x(1, 1), data.get_y(1, 1), data.get_x(1, 2), data.get_y(1, 2), data.get_y(1, 3), data.get_y(1, 4), data.get_y(1, 5) });
+				Assert.Equal(new[] { 50, 1e308, 1e308, 1e308, 60 }, Enumerable.Range(1, data.get_NumPoints(1)).Select(p => data.get_y(1, p)));
 
 				// Item 3 has "x" on day 3, which is not a number.
 				Assert.Equal(new[] { General }, Answer(() => list.SelectedIndex = 2));
