@@ -74,11 +74,12 @@ namespace AxOlectraChart2D
 			double xSpan = xMax > xMin ? xMax - xMin : 1, ySpan = yMax > yMin ? yMax - yMin : 1;
 			for (int s = 1; s <= data.NumSeries; s++)
 			{
-				// A hole ends one piece of the line; the next point starts another.
+				// A hole, or the end of the points (p = n + 1), ends one piece of the line.
 				List<PointF> line = new List<PointF>();
-				for (int p = 1; p <= data.get_NumPoints(s) + 1; p++)
+				int n = data.get_NumPoints(s);
+				for (int p = 1; p <= n + 1; p++)
 				{
-					if (p <= data.get_NumPoints(s) && data.get_y(s, p) != Hole)
+					if (p <= n && data.get_y(s, p) != Hole)
 					{
 						line.Add(new PointF(plot.Left + (float)((data.get_x(s, p) - xMin) / xSpan * plot.Width),
 							plot.Bottom - (float)((data.get_y(s, p) - yMin) / ySpan * plot.Height)));
