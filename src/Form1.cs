@@ -201,7 +201,7 @@ namespace BixEnvironmentViewer
 				//-------------
 				//	定義を読み込む  
 				//-------------
-				if (fundamentaNode.ChildNodes.Item(3).LocalName.ToString() == "Complete")
+				if (fundamentaNode.ChildNodes.Item(3).LocalName == "Complete")
 				{
 					IndexLong = 7;
 				}
@@ -214,10 +214,10 @@ namespace BixEnvironmentViewer
 
 				for( i=0 ; i <= DifMax - 1  ; i++)
 				{
-					RecDif[i,0] = fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).LocalName.ToString();
+					RecDif[i,0] = fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).LocalName;
 					RecDif[i,1] = fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).ChildNodes.Item(0).InnerText;
 					RecDif[i,2] = fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).ChildNodes.Item(1).InnerText;
-					if (fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).LocalName.ToString() == "DataItem")
+					if (fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).LocalName == "DataItem")
 					{
 						RecDif[i,3] = fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).ChildNodes.Item(2).InnerText;
 					}
@@ -341,8 +341,8 @@ namespace BixEnvironmentViewer
 				Chart2D.ChartGroups[1].Data.set_NumPoints(1,0);
 				Chart2D.ChartGroups[1].Data.NumSeries = 0;			//グラフの表示エリアをクリア
 				Chart2D.ChartGroups[1].Data.NumSeries = 1;
-				Chart2D.ChartArea.Axes[1].DataMax._Value = Convert.ToInt16(daysIndex + 1);
-				Chart2D.ChartGroups[1].Data.set_NumPoints(1,Convert.ToInt16(daysIndex + 1));
+				Chart2D.ChartArea.Axes[1].DataMax._Value = daysIndex + 1;
+				Chart2D.ChartGroups[1].Data.set_NumPoints(1,daysIndex + 1);
 
 				OldGraph = 1;
 
