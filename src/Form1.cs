@@ -150,7 +150,7 @@ namespace BixEnvironmentViewer
 		//-----------
 		private void M_FLoad_Click(object sender, System.EventArgs e)
 		{
-			int DifMax = 0,ItemMax = 0,IndexLong = 0,DifLong = 0;
+			int DifMax = 0,ItemMax = 0,IndexLong = 0;
 			int i,j,sum,k;
 			int indexDay=0;
 			string itemIndex;
@@ -191,10 +191,9 @@ namespace BixEnvironmentViewer
 				{
 					MessageBox.Show("このファイルはBIX-pp Version 1.0ではありません",
 						"環境ビューワ",MessageBoxButtons.OK,MessageBoxIcon.Stop);
-					Exception expErr = new Exception();
 					// Throwing sends control to the general handler below, which shows a second
 					// error box after the version message.
-					throw expErr;	//例外処理へ投げる
+					throw new Exception();	//例外処理へ投げる
 				}
 				
 				
@@ -210,7 +209,6 @@ namespace BixEnvironmentViewer
 					IndexLong = 6;
 				}
 				DifMax = fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Count;
-				DifLong = DifMax;
 
 				for( i=0 ; i <= DifMax - 1  ; i++)
 				{
@@ -242,7 +240,7 @@ namespace BixEnvironmentViewer
 						itemIndex = fundamentaNode.ChildNodes.Item(IndexLong).ChildNodes.Item(i).ChildNodes.Item(j+1).ChildNodes.Item(0).InnerText;
 
 						//指定された値が見つかるまで繰り返す
-						for( k=0 ; k <= DifLong - 1 ; k++)
+						for( k=0 ; k <= DifMax - 1 ; k++)
 						{
 							// A value is kept only when its item number matches a definition, and
 							// the number itself becomes the column, so it must be below 100.
@@ -271,7 +269,7 @@ namespace BixEnvironmentViewer
 				//-----------------------------
 				string labelItem;
 				EnvironList.Items.Clear();
-				for( i=0 ; i <= DifLong - 1 ; i++)
+				for( i=0 ; i <= DifMax - 1 ; i++)
 				{
 					if (RecDif[i,0] == "DataItem")
 					{
@@ -283,13 +281,13 @@ namespace BixEnvironmentViewer
 				
 			}
 			
-			catch (XmlException e0)	//XML切断エラー
+			catch (XmlException)	//XML切断エラー
 			{
 				MessageBox.Show("このファイルはXMLファイルではありません",
 					"環境ビューワ",MessageBoxButtons.OK,MessageBoxIcon.Stop);
 
 			}
-			catch (Exception e1)	//それ以外のエラー
+			catch (Exception)	//それ以外のエラー
 			{
 				MessageBox.Show("何らかのエラーが発生しました",
 					"環境ビューワ",MessageBoxButtons.OK,MessageBoxIcon.Stop);
@@ -365,7 +363,7 @@ namespace BixEnvironmentViewer
 
 
 			}
-			catch (Exception e0)	//それ以外のエラー
+			catch (Exception)	//それ以外のエラー
 			{
 				MessageBox.Show("何らかのエラーが発生しました",
 					"環境ビューワ",MessageBoxButtons.OK,MessageBoxIcon.Stop);
