@@ -309,7 +309,6 @@ namespace BixEnvironmentViewer
 			try
 			{
 				int DefValue = 0,uLoop =0;
-				int OldGraph = 0;
 				string DisLabel;
 
 				//クリックした値に相当する定義値情報を取得する
@@ -342,22 +341,19 @@ namespace BixEnvironmentViewer
 				Chart2D.ChartArea.Axes[1].DataMax._Value = daysIndex + 1;
 				Chart2D.ChartGroups[1].Data.set_NumPoints(1,daysIndex + 1);
 
-				OldGraph = 1;
-
-				// Each day takes one point, OldGraph, and x carries the day position, 1-based.
+				// Day uLoop - 1 takes point uLoop, and x carries the day position, 1-based.
 				for(uLoop = 1 ; uLoop <= daysIndex + 1 ; uLoop++)
 				{
-					Chart2D.ChartGroups[1].Data.set_x(1,OldGraph,uLoop);
+					Chart2D.ChartGroups[1].Data.set_x(1,uLoop,uLoop);
 					if (RecItem[uLoop -1,DefValue] == null  )
 					{
 						// A day with no value gets a y of 1e308, a hole in the line.
-						Chart2D.ChartGroups[1].Data.set_y(1,OldGraph,1e308);
+						Chart2D.ChartGroups[1].Data.set_y(1,uLoop,1e308);
 					}
 					else
 					{
-						Chart2D.ChartGroups[1].Data.set_y(1,OldGraph,Convert.ToDouble(RecItem[uLoop-1,DefValue]));
+						Chart2D.ChartGroups[1].Data.set_y(1,uLoop,Convert.ToDouble(RecItem[uLoop-1,DefValue]));
 					}
-					OldGraph++;
 				}
 				Chart2D.ChartArea.Axes[1].DataMin._Value = 0;
 
